@@ -44,6 +44,7 @@ namespace QuadaBex
 
         private FileProcessingStm fileProcessing;
         private DeviceProcessingStm deviceProcessing;
+        private System.Threading.Timer devicePollTimer;
 
         /// <summary>
         /// Create a new prorgrammer process
@@ -67,6 +68,8 @@ namespace QuadaBex
 
             //windows event handler
             deviceProcessing.Device.DataReceived += new SerialDataReceivedEventHandler(DeviceDataReceived);
+            //Mono never raises DataReceived, so the open port is also polled for waiting bytes
+            devicePollTimer = new System.Threading.Timer(PollDevice, null, 5, 5);
 
             //non-critical data
             unsafeFilename = "";
@@ -113,6 +116,13 @@ namespace QuadaBex
             {
                 //surpress the finaliser
                 GC.SuppressFinalize(this);
+
+                // Stop the port polling, and let a running poll end, before the port goes
+                using (ManualResetEvent pollStopped = new ManualResetEvent(false))
+                {
+                    devicePollTimer.Dispose(pollStopped);
+                    pollStopped.WaitOne();
+                }
 
                 // Dispose of the state machines
                 if (fileProcessing != null) 
@@ -399,6 +409,26 @@ namespace QuadaBex
 
             //pulse worker thread
             this.PulseWorker();
+        }
+
+        /// <summary>
+        /// Port poll timer handler: hands the bytes waiting on the open port to
+        /// DeviceDataReceived, as Windows' DataReceived event does
+        /// </summary>
+        /// <param name="state">unused</param>
+        private void PollDevice(object state)
+        {
+            try
+            {
+                if (deviceProcessing.Device.IsOpen && deviceProcessing.Device.BytesToRead > 0)
+                {
+                    DeviceDataReceived(deviceProcessing.Device, null);
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // The worker closed the port after the check
+            }
         }
 
         #region Thread resource access methods

@@ -89,6 +89,42 @@ namespace QuadaBex.Tests
         }
 
         /// <summary>
+        /// Runs the programming engine as the wizard does, on a window of its own; errors collects
+        /// the errors it reports
+        /// </summary>
+        public static void WithEngine(Action<ProgrammerWrapper> body, List<HandledErrorEventArgs.ErrorType> errors = null)
+        {
+            OnOwnThread(delegate
+            {
+                using (Form host = new Form())
+                {
+                    // The engine marshals its events through the window's handle
+                    IntPtr handle = host.Handle;
+                    ProgrammerWrapper engine = new ProgrammerWrapper(host);
+                    engine.FileStatusUpdateEventHandler += delegate { };
+                    engine.DeviceDetailsUpdateEventHandler += delegate { };
+                    engine.HandledErrorEventHandler += delegate(object sender, HandledErrorEventArgs e)
+                    {
+                        if (errors != null)
+                        {
+                            errors.Add(e.Error);
+                        }
+                    };
+                    try
+                    {
+                        body(engine);
+                    }
+                    finally
+                    {
+                        engine.RequestStop();
+                        WaitFor(() => engine.ThreadStopped);
+                        engine.Dispose();
+                    }
+                }
+            });
+        }
+
+        /// <summary>
         /// Closes the wizard and lets its worker stop
         /// </summary>
         public static void Close(Form wizard)

@@ -308,20 +308,23 @@ namespace DravilioBoard
         /// <summary>
         /// XMODEM receive in checksum mode: NAK about once a second until the first block; a good
         /// block in sequence is written and ACKed, a repeated one ACKed, a bad one NAKed; EOT ends
-        /// it and CAN abandons it
+        /// it, and CAN or ten silent seconds abandon it
         /// </summary>
         private void ReceiveFirmware()
         {
             int blocksWritten = 0;
+            int silentSeconds = 0;
             while (true)
             {
                 int value = Next(1000);
+                silentSeconds = (value == -1) ? silentSeconds + 1 : 0;
                 if (value == -1)
                 {
-                    if (blocksWritten == 0)
+                    if (silentSeconds == 10)
                     {
-                        Send(nak);
+                        return;
                     }
+                    Send(nak);
                 }
                 else if (value == eot)
                 {

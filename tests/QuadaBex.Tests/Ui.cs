@@ -65,14 +65,19 @@ namespace QuadaBex.Tests
         }
 
         /// <summary>
-        /// Pumps the message loop until the condition holds, failing after the timeout
+        /// Pumps the message loop until the condition holds, failing after the timeout unless the
+        /// wait is only a pause
         /// </summary>
-        public static void WaitFor(Func<bool> condition, int timeoutMs = 20000)
+        public static void WaitFor(Func<bool> condition, int timeoutMs = 20000, bool mustHold = true)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!condition())
             {
-                Assert.True(DateTime.Now < end, "Timed out waiting for the program");
+                if (DateTime.Now > end)
+                {
+                    Assert.False(mustHold, "Timed out waiting for the program");
+                    return;
+                }
                 Application.DoEvents();
                 Thread.Sleep(10);
             }

@@ -71,7 +71,8 @@ namespace QuadaBex.Tests
         }
 
         /// <summary>
-        /// A port whose other end the test reads and writes through PeerEnd
+        /// A port whose other end the test reads and writes through ReadFromProgram and
+        /// SendToProgram
         /// </summary>
         public static Devices Peer(string port)
         {

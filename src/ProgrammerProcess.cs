@@ -33,6 +33,7 @@ namespace QuadaBex
 
         private object locker;
         private object threadRunLock;
+        private object devicePollLock;
 
         private volatile string unsafeFilename;
         private volatile bool unsafeFilenameChange;
@@ -61,6 +62,7 @@ namespace QuadaBex
             devicelock = new object();
             startProgramLock = new object();
             threadRunLock  = new object();
+            devicePollLock = new object();
 
             //instantiate state machines
             fileProcessing = new FileProcessingStm();
@@ -117,11 +119,12 @@ namespace QuadaBex
                 //surpress the finaliser
                 GC.SuppressFinalize(this);
 
-                // Stop the port polling, and let a running poll end, before the port goes
-                using (ManualResetEvent pollStopped = new ManualResetEvent(false))
+                // Stop the port polling before the port goes: a running poll holds the lock, so it
+                // ends first, and a later tick finds no timer and touches nothing
+                lock (devicePollLock)
                 {
-                    devicePollTimer.Dispose(pollStopped);
-                    pollStopped.WaitOne();
+                    devicePollTimer.Dispose();
+                    devicePollTimer = null;
                 }
 
                 // Dispose of the state machines
@@ -420,9 +423,12 @@ namespace QuadaBex
         {
             try
             {
-                if (deviceProcessing.Device.IsOpen && deviceProcessing.Device.BytesToRead > 0)
+                lock (devicePollLock)
                 {
-                    DeviceDataReceived(deviceProcessing.Device, null);
+                    if (devicePollTimer != null && deviceProcessing.Device.IsOpen && deviceProcessing.Device.BytesToRead > 0)
+                    {
+                        DeviceDataReceived(deviceProcessing.Device, null);
+                    }
                 }
             }
             catch (InvalidOperationException)

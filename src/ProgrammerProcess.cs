@@ -123,7 +123,8 @@ namespace QuadaBex
                 // ends first, and a later tick finds no timer and touches nothing
                 lock (devicePollLock)
                 {
-                    devicePollTimer.Dispose();
+                    if (devicePollTimer != null)
+                    { devicePollTimer.Dispose(); }
                     devicePollTimer = null;
                 }
 

@@ -653,7 +653,7 @@ namespace QuadaBex
         private void ProgrammingEngineFileStatusUpdateEvent(object sender, FileStatusEventArgs e)
         {
             // Events that arrive before the file is verified are ignored.
-            if (programmingEngine.FileVerified)
+            if (e.FileVerified)
             {
                 // Reload the summary page
                 this.UpdateSummary();

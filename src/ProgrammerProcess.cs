@@ -318,8 +318,10 @@ namespace QuadaBex
                     if (programmerWorkerthreadTrace.TraceError) { Trace.TraceError("ProgrammerProcess: Device processing error"); }
 
                     deviceProcessing.Idle();
-                    DispatchHandledErrorNotification(deviceProcessing.ErrorMessage);
+                    // The details go first, so the window no longer sees programming running when
+                    // the error reaches it (an unattended run exits on the error)
                     DispatchDeviceDetailsNotification();
+                    DispatchHandledErrorNotification(deviceProcessing.ErrorMessage);
                 }
             }//end while
 

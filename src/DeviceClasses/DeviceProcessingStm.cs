@@ -671,6 +671,8 @@ namespace QuadaBex.DeviceClasses
                 case ProcessingState.ErrorSet:
                     stateControl = ProcessingState.Error;
 
+                    // As after a reboot, the device has to be queried again before programming
+                    deviceReady = false;
                     programmingInProcesss = false;
 					if (deviceProcessingTrace.TraceError)
 					{

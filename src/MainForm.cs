@@ -707,7 +707,7 @@ namespace QuadaBex
                 }
             }
 
-            if ( programmingEngine.Programming )
+            if ( e.Programming )
             {
                 // Update the tab to the programming statisics tab
                 if ( lastTabPage != tabProgramming )
@@ -719,7 +719,7 @@ namespace QuadaBex
 
                 // Update the progress bar and information
                 // Ensures values are within range
-                int value = (int)(programmingEngine.PercentageCompleted * 100.0);
+                int value = (int)(e.CompletedPercentage * 100.0);
                 // PercentageCompleted is not trusted to stay within 0 to 100. Setting
                 // ProgressBar.Value outside Minimum..Maximum throws, so the value is clamped
                 // first.
@@ -754,7 +754,7 @@ namespace QuadaBex
             // Completion is detected as a transition: the engine has stopped programming while the
             // programming tab is still the last accepted tab. Switching to the finish tab changes
             // lastTabPage, so this block runs once per programming run.
-            if ( !programmingEngine.Programming && lastTabPage == tabProgramming )
+            if ( !e.Programming && lastTabPage == tabProgramming )
             {
                 // completed must be set before the switch so that the finish tab is accepted by
                 // the tab-change handler.
@@ -768,7 +768,7 @@ namespace QuadaBex
                 // Update the device list since the device selected to update drops out
                 CreateDeviceList();
                 // Update the finish information
-                if ( programmingEngine.LastProgrammingSuccessfull )
+                if ( e.LastProgrammingSuccessfull )
                 {
                     // In command-line mode the exit code follows the programming outcome: success
                     // (0) or programmingError (4).

@@ -32,7 +32,8 @@ namespace QuadaBex.Tests
                 {
                     foreach (Form form in Application.OpenForms)
                     {
-                        if (form is MainForm && form.Visible)
+                        // Only a window of this thread: one that a failed test left open is not the one Main opened
+                        if (form is MainForm && form.Visible && !form.InvokeRequired)
                         {
                             look.Stop();
                             title = form.Text;

@@ -168,6 +168,10 @@ namespace QuadaBex.Tests
                 Finish(coms, hardware);
                 Assert.True(hardware.Completed);
                 Assert.Equal("REV", hardware.Received);
+                // A completed exchange stays completed when it is run again after its time limits
+                Thread.Sleep(300);
+                hardware.Run();
+                Assert.True(hardware.Completed);
 
                 Send(hardware);
                 peer.ReadFromProgram(5);
@@ -192,8 +196,52 @@ namespace QuadaBex.Tests
                 Finish(coms, hardware);
                 Assert.True(hardware.Completed);
                 Assert.Equal("REV-D", hardware.Received);
+
+                // A command that wants no reply is done once sent, the second time too
+                DownloadBlcmd download = new DownloadBlcmd(coms);
+                Send(download);
+                Assert.True(download.Completed);
+                Send(download);
+                Assert.True(download.Completed);
                 coms.CloseDevice();
             }
+        }
+
+        [Fact]
+        public void XmodemStartsOnTheNakOfAChecksumTransferAndGivesUpAfterTenNaksOfABlock()
+        {
+            int blocks = 0;
+            using (Devices peer = Devices.Peer(Path.Combine(Ui.TempFolder(), "ttyPeer")))
+            {
+                DeviceCommunications coms = Open(peer.Port);
+                // No protocol mode is set: the transfer is in checksum mode, 132-byte blocks
+                XmodemBlcmd xmodem = new XmodemBlcmd(coms);
+                xmodem.Payload(new byte[100]);
+                Send(xmodem);
+                Thread refuser = new Thread(delegate()
+                {
+                    try
+                    {
+                        peer.SendToProgram(0x15);
+                        while (true)
+                        {
+                            blocks += (peer.ReadFromProgram(132)[0] == 0x01) ? 1 : 0;
+                            peer.SendToProgram(0x15);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // The port closed
+                    }
+                });
+                refuser.IsBackground = true;
+                refuser.Start();
+                Finish(coms, xmodem);
+                Assert.True(xmodem.Error);
+                Assert.Equal(HandledErrorEventArgs.ErrorType.DeviceComunicationsError, xmodem.ErrorMessage.Error);
+                coms.CloseDevice();
+            }
+            Assert.Equal(10, blocks);
         }
 
         /// <summary>

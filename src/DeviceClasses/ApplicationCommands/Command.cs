@@ -408,11 +408,12 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands
                     break;
             }
 
-            // Only states that wait on the device give a delay; Idle, Initial and SendingCommand
-            // return -1 and rely on ForceService to be run again.
+            // Only states that wait on the device give a delay; Idle, Initial, SendingCommand and
+            // Done return -1 and rely on ForceService to be run again.
             if (state != State.Idle &&
                 state != State.Initial &&
-                state != State.SendingCommand)
+                state != State.SendingCommand &&
+                state != State.Done)
             {
                 return CheckForTimeout();
             }

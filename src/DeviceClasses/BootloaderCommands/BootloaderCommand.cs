@@ -254,10 +254,9 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                     {
                         Trace.TraceInformation(name + ": Sending Command");
                     }
-                    // echo is true from an earlier send, so even a command that wants no reply
-                    // waits for a frame once it has been run before; on the very first run such a
-                    // command goes straight to Done.
-                    if (replyExpected || echo)          // We always expect an echo back from the command sent
+                    // A command that wants no reply goes straight to Done on every run; its echo
+                    // is dropped by the next command's buffer clear.
+                    if (replyExpected)          // The reply comes after an echo of the command sent
                     {
                         if(bootloaderCommandInternalsTrace.TraceVerbose)
                         {
@@ -392,7 +391,8 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
             timeSinceLastByte = DateTime.Now - lastByteRxTime;
             if (state != State.Idle &&
                 state != State.Initial &&
-                state != State.SendingCommand)
+                state != State.SendingCommand &&
+                state != State.Done)
             {
                 // Only the exchange limit is checked here; the interbyte limit is checked near the
                 // top of Run, and only when no byte is waiting.

@@ -111,7 +111,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
         private int blockIndex;
 
         /// <summary>
-        /// Number of times a block has been retransmitted due to a timeout
+        /// Number of times a block has been retransmitted due to a timeout or a NAK
         /// </summary>
         private int unacknowledgedRetransmissions;
 
@@ -142,8 +142,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
         #region Constructors
 
         /// <summary>
-        /// NCGByte is set only in the ProtocolMode setter, so ProtocolMode must be set before a
-        /// transfer starts; otherwise NCGByte stays 0.
+        /// The transfer starts in checksum mode, waiting for NAK, until ProtocolMode is set.
         /// </summary>
         public XmodemBlcmd(DeviceCommunications communications)
         {
@@ -151,6 +150,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
             this.coms = communications;
             this.errorMessage = new HandledErrorEventArgs(HandledErrorEventArgs.ErrorType.None);
             myMode = Mode.Checksum;
+            NCGByte = NcgByteChecksum;
 
             nfi = new CultureInfo("en-US", false).NumberFormat;
             nfi.NumberGroupSeparator = "";
@@ -324,15 +324,15 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
 
                     case State.WaitingForAcknowledgement:
 
-                        // Only timeouts count toward the retry limit. A NAK resets the count, so a
-                        // device that keeps sending NAK causes retries without end.
+                        // Timeouts and NAKs both count toward the retry limit; an ACK resets the
+                        // count.
                         if (serviceTimeout)
                         {
                             if (xmodemTrace.TraceWarning) Trace.TraceWarning("XmodemBlcmd: Timeout waiting for block ACK");
                             unacknowledgedRetransmissions++;
                             forceService = true;
                             // With a limit of 10, the block is abandoned after the tenth timeout
-                            // in a row.
+                            // or NAK in a row.
                             if (unacknowledgedRetransmissions >= retransmissionLimit)
                             {
                                 errorMessage.Error = HandledErrorEventArgs.ErrorType.DeviceComunicationsError;
@@ -349,12 +349,19 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                         {
                             if (receivedByte == nak)
                             {
-                                unacknowledgedRetransmissions = 0;
-
-                                if (xmodemTrace.TraceInfo) Trace.TraceWarning("XmodemBlcmd: NAK received - retransmit");
-                                if (xmodemTrace.TraceVerbose) Trace.TraceInformation("XmodemBlcmd: WaitingForAcknowledgement -> SendBlock (NO BLOCK INCREMENT)");
-                                state = State.SendBlock;
+                                unacknowledgedRetransmissions++;
                                 forceService = true;
+                                if (unacknowledgedRetransmissions >= retransmissionLimit)
+                                {
+                                    errorMessage.Error = HandledErrorEventArgs.ErrorType.DeviceComunicationsError;
+                                    state = State.Abort;
+                                }
+                                else
+                                {
+                                    if (xmodemTrace.TraceInfo) Trace.TraceWarning("XmodemBlcmd: NAK received - retransmit");
+                                    if (xmodemTrace.TraceVerbose) Trace.TraceInformation("XmodemBlcmd: WaitingForAcknowledgement -> SendBlock (NO BLOCK INCREMENT)");
+                                    state = State.SendBlock;
+                                }
                             }
                             else if (receivedByte == ack)
                             {

@@ -32,6 +32,7 @@ namespace QuadaBex.DeviceClasses {
             string pidIdentifier     = @"&PID_";
             string usbEnd            = @"&MI_00\";
             int    cnt;
+            int    keyEnd;
             string busId;
             string devId;
             string device;
@@ -77,10 +78,10 @@ namespace QuadaBex.DeviceClasses {
                 // for every serial port.
                 if(device.LastIndexOf(DeviceIdentifier) > -1) {
                     cnt   = device.LastIndexOf(DeviceIdentifier) + DeviceIdentifier.Length;
-                    // The key runs from just after the identifier to the last underscore, so a
-                    // device ID with no underscore after that point makes the length negative and
-                    // throws.
-                    names.Add(device.Substring(cnt, device.LastIndexOf(@"_") - cnt));
+                    // The key runs from just after the identifier to the last underscore, or to
+                    // the end of a device ID with no underscore after that point.
+                    keyEnd = device.LastIndexOf(@"_");
+                    names.Add(device.Substring(cnt, (keyEnd < cnt ? device.Length : keyEnd) - cnt));
                     // A port reported by two devices marks the whole result invalid.
                     if(ports.IndexOf(devId) > -1) {
                         exception = true;

@@ -50,23 +50,25 @@ namespace QuadaBex.Tests
         [Fact]
         public void DeviceListKeysDravilioPortsBySerialNumberAndOtherPortsByName()
         {
-            Ui.PlugPorts(Ui.DravilioPort("/dev/ttyUSB0", "DRV_0001"), Ui.DravilioPort("/dev/ttyUSB1", "DRV0002"), otherPort, "/dev/ttyUSB2\tUSB\\VID_0403&PID_6001\\A1_0");
+            // The last is a Dravilio device whose instance ID has no underscore: it is keyed by all of it
+            Ui.PlugPorts(Ui.DravilioPort("/dev/ttyUSB0", "DRV_0001"), Ui.DravilioPort("/dev/ttyUSB1", "DRV0002"), otherPort, "/dev/ttyUSB2\tUSB\\VID_0403&PID_6001\\A1_0", "/dev/ttyUSB3\tUSB\\VID_10C4&PID_81E8&MI_00\\6&2A5B1C3&0&0000");
 
             Hashtable matched = ComputerInformation.DeviceList(0x10c4, 0x81e8);
-            Assert.Equal(2, matched.Count);
+            Assert.Equal(3, matched.Count);
             Assert.Equal("/dev/ttyUSB0", matched["DRV_0001"]);
             Assert.Equal("/dev/ttyUSB1", matched["DRV0002"]);
+            Assert.Equal("/dev/ttyUSB3", matched["6&2A5B1C3&0&0000"]);
 
             // The wizard's list: serial numbers and the ports no Dravilio device claims
             Hashtable wizard = ComputerInformation.DeviceList(0x10c4, 0x81e8, true, true);
-            Assert.Equal(4, wizard.Count);
+            Assert.Equal(5, wizard.Count);
             Assert.Equal("/dev/ttyS0", wizard["/dev/ttyS0"]);
             Assert.Equal("/dev/ttyUSB2", wizard["/dev/ttyUSB2"]);
             Assert.False(wizard.ContainsKey("/dev/ttyUSB0"));
 
             // The unattended list also keys each Dravilio port by its own name
             Hashtable unattended = ComputerInformation.DeviceList(0x10c4, 0x81e8, true, false);
-            Assert.Equal(6, unattended.Count);
+            Assert.Equal(8, unattended.Count);
             Assert.Equal("/dev/ttyUSB0", unattended["/dev/ttyUSB0"]);
         }
 

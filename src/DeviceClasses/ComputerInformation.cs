@@ -92,6 +92,8 @@ namespace QuadaBex.DeviceClasses {
                     iports.RemoveAt(iports.LastIndexOf(devId));
                 }
             }
+            searchResult.Dispose();
+            searchObject.Dispose();
             if(!suppressMatchedPorts) {
                 // Copying first avoids changing ports while iterating it; each matched port is
                 // also added keyed by its own name.
@@ -140,6 +142,8 @@ namespace QuadaBex.DeviceClasses {
             foreach(ManagementObject resultItem in searchResult) {
                 resultString = resultItem["name"] as string;
             }
+            searchResult.Dispose();
+            searchObject.Dispose();
             return resultString;
         }
 
@@ -157,6 +161,8 @@ namespace QuadaBex.DeviceClasses {
                 // above is not used.
                 resultString = resultItem["TotalPhysicalMemory"].ToString();
             }
+            searchResult.Dispose();
+            searchObject.Dispose();
             return resultString;
         }
 
@@ -174,6 +180,8 @@ namespace QuadaBex.DeviceClasses {
                 // WMI reports none.
                 resultString = resultItem["SystemType"] as string;
             }
+            searchResult.Dispose();
+            searchObject.Dispose();
             return resultString;
         }
 

@@ -60,7 +60,7 @@ namespace System.Management
     /// <summary>
     /// Runs a query against this machine.
     /// </summary>
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private ObjectQuery query;
 
@@ -117,6 +117,13 @@ namespace System.Management
         }
 
         /// <summary>
+        /// Release the searcher; the stand-in holds nothing beyond its query
+        /// </summary>
+        public void Dispose()
+        {
+        }
+
+        /// <summary>
         /// The processor's model name, or its implementer and part codes where the kernel gives no
         /// model name (ARM)
         /// </summary>
@@ -150,7 +157,7 @@ namespace System.Management
     /// <summary>
     /// The result of a query; it can be enumerated more than once.
     /// </summary>
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private List<ManagementObject> rows;
 
@@ -165,6 +172,14 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return rows.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Release the objects found
+        /// </summary>
+        public void Dispose()
+        {
+            rows.Clear();
         }
     }
 

@@ -52,7 +52,7 @@ namespace QuadaBex
         private bool deviceSelected;            // Flag to indicate the user has selected a valid deivce
         /// <summary>
         /// The flag is set when the programming tab is clicked. ConfirmProgram then runs on the
-        /// next tab change instead of the tab being shown directly.
+        /// tab change that reverts it, instead of the tab being shown directly.
         /// </summary>
         private bool requestToProgram;          // Flag to indicate program request after select on program tab
         private bool completed;                 // Set when the programming process has finished
@@ -418,12 +418,11 @@ namespace QuadaBex
                 else if (tabProcess.SelectedTab == tabProgramming)
                 {
                     // Revert the tab, set a flag for later
-                    this.RevertToPrevious();
                     this.ClearMessage();
-                    // The flag is set after the revert, so the nested selection change raised by
-                    // the revert does not see it. The next real tab change then calls
-                    // ConfirmProgram.
+                    // The flag is set before the revert, so the nested selection change raised by
+                    // the revert sees it and calls ConfirmProgram.
                     requestToProgram = true;
+                    this.RevertToPrevious();
                 }
                 // Tab 4
                 else if ((tabProcess.SelectedTab == tabFinish) && completed)

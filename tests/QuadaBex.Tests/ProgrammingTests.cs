@@ -54,20 +54,19 @@ namespace QuadaBex.Tests
                 {
                     MainForm wizard = Ui.OpenWizard();
                     TabControl tabs = Ui.Get<TabControl>(wizard, "tabProcess");
-                    // The Program tab asks for programming at the next change of tab
+                    // The Program tab asks for programming as soon as it is clicked
                     tabs.SelectedTab = Ui.Get<TabPage>(wizard, "tabProgramming");
-                    tabs.SelectedTab = Ui.Get<TabPage>(wizard, "tabDevice");
                     Assert.Equal(Ui.Text("ErrFirmwareFileMustBeSelected"), Ui.Status(wizard));
                     Ui.ChooseFile(wizard, firmware);
                     Ui.Get<Button>(wizard, "buFileNext").PerformClick();
                     tabs.SelectedTab = Ui.Get<TabPage>(wizard, "tabProgramming");
-                    tabs.SelectedTab = Ui.Get<TabPage>(wizard, "tabInformation");
                     Assert.Equal(Ui.Text("ErrDeviceMustBeSelected"), Ui.Status(wizard));
+                    Assert.Same(Ui.Get<TabPage>(wizard, "tabDevice"), tabs.SelectedTab);
                     Ui.Close(wizard);
 
                     wizard = ReadyToProgram(firmware, "DRV0202");
                     Func<string> confirmation = Ui.AnswerNextDialog("No");
-                    Ui.Get<Button>(wizard, "buProgram").PerformClick();
+                    Ui.Get<TabControl>(wizard, "tabProcess").SelectedTab = Ui.Get<TabPage>(wizard, "tabProgramming");
                     Assert.Equal(Ui.Text("ConfirmProgramDialogTitleBar"), confirmation());
                     Ui.WaitFor(() => false, 1000, false);
                     Assert.False(Ui.Get<ProgrammerWrapper>(wizard, "programmingEngine").Programming);

@@ -159,9 +159,13 @@ namespace QuadaBex
             percentageCompleted = e.CompletedPercentage;
             programming = e.Programming;
             lastProgrammingSuccessfull = e.LastProgrammingSuccessfull;
-            // BeginInvoke does not wait for the UI, so the worker is not blocked. If no handler is
-            // subscribed, the delegate passed here is null.
-            gui.BeginInvoke(this.DeviceDetailsUpdateEventHandler, new object[] { this, e });
+            // BeginInvoke does not wait for the UI, so the worker is not blocked. Nothing is queued
+            // while no handler is subscribed.
+            EventHandler<DeviceDetailsEventArgs> handler = this.DeviceDetailsUpdateEventHandler;
+            if (handler != null)
+            {
+                gui.BeginInvoke(handler, new object[] { this, e });
+            }
         }
 
         /// <summary>
@@ -181,7 +185,11 @@ namespace QuadaBex
             // empty one), so Count is safe here.
             firmwareCompatabilityList = new string[e.FirmwareCompatabilityList.Count];
             e.FirmwareCompatabilityList.CopyTo(firmwareCompatabilityList, 0);
-            gui.BeginInvoke(this.FileStatusUpdateEventHandler, new object[] { this, e });
+            EventHandler<FileStatusEventArgs> handler = this.FileStatusUpdateEventHandler;
+            if (handler != null)
+            {
+                gui.BeginInvoke(handler, new object[] { this, e });
+            }
         }
 
         /// <summary>
@@ -212,7 +220,11 @@ namespace QuadaBex
         /// <param name="errorMessage">error type</param>
         private void DispatchHandledErrorNotification(HandledErrorEventArgs errorMessage)
         {
-            gui.BeginInvoke(this.HandledErrorEventHandler, new object[] { this, errorMessage });
+            EventHandler<HandledErrorEventArgs> handler = this.HandledErrorEventHandler;
+            if (handler != null)
+            {
+                gui.BeginInvoke(handler, new object[] { this, errorMessage });
+            }
         }
 
         /// <summary>
@@ -227,6 +239,9 @@ namespace QuadaBex
             bootloaderVersionNumber = "";
             bootloaderPartNumber = "";
             percentageCompleted = 0;
+            deviceReady = false;
+            programming = false;
+            lastProgrammingSuccessfull = false;
         }
 
         /// <summary>

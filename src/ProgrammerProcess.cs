@@ -215,8 +215,9 @@ namespace QuadaBex
                 {
                     // Re-check the condition after each wake, since a pulse can arrive with
                     // nothing to do; a timed-out wait breaks out so the state machines still run
-                    // once per period.
-                    while (!AnyTasksToPerform())
+                    // once per period, and a stop request ends the wait at once (the flag is read
+                    // without threadRunLock, which StopThread holds while it pulses).
+                    while (!AnyTasksToPerform() && unsafeThreadRun)
                     {
                         //timeout at 1s at most = essential timeout for device detect process to work
                         if (!Monitor.Wait(locker, time)) { break; }

@@ -368,6 +368,7 @@ namespace QuadaBex.FileClasses
                     if (fileProcessingTrace.TraceError) { Trace.TraceError("FileProcessingStm: File size too large (File " + filename + " is " + file.Length.ToString("N", nfi) + "Bytes. Limit is " + FILESIZE_LIMIT.ToString("N", nfi) + "Bytes)."); }
                     errorMessage.Error = HandledErrorEventArgs.ErrorType.FileTooLarge;
                     state = ProcessingState.Error;
+                    Close();
                 }
                 else
                 {
@@ -379,6 +380,7 @@ namespace QuadaBex.FileClasses
                 if (fileProcessingTrace.TraceError) { Trace.TraceError("FileProcessingStm: " + x.Message.ToString()); }
                 errorMessage.Error = HandledErrorEventArgs.ErrorType.FileIOexception;
                 state = ProcessingState.Error;
+                Close();
             }
             catch
             {

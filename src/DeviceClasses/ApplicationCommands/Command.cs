@@ -254,6 +254,7 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands
                         errorMessage = coms.ErrorType;
                         forceService = true;
                         state = State.Error;
+                        break;
                     }
                     if(commandInternalsTrace.TraceVerbose)
                     {

@@ -281,6 +281,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                         errorMessage = coms.ErrorType;
                         state = State.Error;
                         forceService = true;
+                        break;
                     }
                     coms.Send(message);
                     if (coms.Error)

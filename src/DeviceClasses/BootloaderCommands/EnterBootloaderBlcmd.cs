@@ -198,6 +198,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
             errorMessage = coms.ErrorType;
             forceService = true;
             state = State.Error;
+            break;
           } 
           if (bootloaderCommandInternalsTrace.TraceVerbose) 
             System.Diagnostics.Trace.TraceInformation(this.name + ": Sending Command");

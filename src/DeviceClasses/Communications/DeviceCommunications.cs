@@ -277,11 +277,11 @@ namespace QuadaBex.DeviceClasses.Communications
           // The software FIFO is cleared before the driver buffers. Together these drop every byte
           // received so far.
           softwareFifo.Clear();
+          // Under the same lock as a fill, so a fill cannot be between counting and reading the
+          // bytes discarded here.
+          device.DiscardInBuffer();
+          device.DiscardOutBuffer();
         }
-        // This runs outside the lock, so a fill running at the same moment can still queue old
-        // bytes.
-        device.DiscardInBuffer();
-        device.DiscardOutBuffer();
       }
       catch (System.IO.IOException ioe)
       {
@@ -329,7 +329,7 @@ namespace QuadaBex.DeviceClasses.Communications
       }
       catch (System.IO.IOException ioe)
       { // device says no - refuses to tell count - no port available
-        if (commsTrace.TraceInfo) System.Diagnostics.Trace.TraceError("DeviceCommunications: " + ioe.Message.ToString());
+        if (commsTrace.TraceError) System.Diagnostics.Trace.TraceError("DeviceCommunications: " + ioe.Message.ToString());
         this.errorMessage.Error = HandledErrorEventArgs.ErrorType.PortAccessDenied;
         this.lastError = true;
         // -1 marks a failed query.

@@ -350,17 +350,16 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                             if (receivedByte == nak)
                             {
                                 unacknowledgedRetransmissions++;
+
+                                if (xmodemTrace.TraceInfo) Trace.TraceWarning("XmodemBlcmd: NAK received - retransmit");
+                                if (xmodemTrace.TraceVerbose) Trace.TraceInformation("XmodemBlcmd: WaitingForAcknowledgement -> SendBlock (NO BLOCK INCREMENT)");
+                                state = State.SendBlock;
                                 forceService = true;
+                                // The tenth NAK in a row abandons the block, as the tenth timeout does.
                                 if (unacknowledgedRetransmissions >= retransmissionLimit)
                                 {
                                     errorMessage.Error = HandledErrorEventArgs.ErrorType.DeviceComunicationsError;
                                     state = State.Abort;
-                                }
-                                else
-                                {
-                                    if (xmodemTrace.TraceInfo) Trace.TraceWarning("XmodemBlcmd: NAK received - retransmit");
-                                    if (xmodemTrace.TraceVerbose) Trace.TraceInformation("XmodemBlcmd: WaitingForAcknowledgement -> SendBlock (NO BLOCK INCREMENT)");
-                                    state = State.SendBlock;
                                 }
                             }
                             else if (receivedByte == ack)

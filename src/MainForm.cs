@@ -733,7 +733,7 @@ namespace QuadaBex
                 pbProgress.Value = value;
                 // The bar value is divided back by 100 and shown with one decimal digit in US
                 // number format. For example, 4567 is shown as "45.7%".
-                lblPercentage.Text = ((double)value / 100.0).ToString("N", myNumberFormat) + "%";
+                lblPercentage.Text = (value / 100.0).ToString("N", myNumberFormat) + "%";
 
                 // Exactly 0 is shown as preparing and exactly 10000 (100%) as verifying. Every
                 // value between them is shown as running.

@@ -12,7 +12,7 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands
     {
         #region Instance Fields
 
-        const byte commandMessage = (byte)0x09;
+        const byte commandMessage = 0x09;
         private byte[] argumentBuffer = new byte[0];
 
         #endregion

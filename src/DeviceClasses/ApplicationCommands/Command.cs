@@ -554,7 +554,7 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands
                 }
             }
 
-            return (byte)currentCrc;
+            return currentCrc;
         }
 
         #region Properties

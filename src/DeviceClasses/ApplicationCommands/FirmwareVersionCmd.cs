@@ -41,10 +41,10 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands {
                 // little-endian 16-bit value.
                 byte[] rsp = Response();
                 // Low byte first: bytes 0x02,0x01 give 0x0102, which is 258.
-                revisionNumber = checked(rsp[1] * 0x0100) + rsp[0];
-                buildNumber    = checked(rsp[3] * 0x0100) + rsp[2];
-                release        = checked(rsp[5] * 0x0100) + rsp[4];
-                revision       = checked(rsp[7] * 0x0100) + rsp[6];
+                revisionNumber = (rsp[1] * 0x0100) + rsp[0];
+                buildNumber    = (rsp[3] * 0x0100) + rsp[2];
+                release        = (rsp[5] * 0x0100) + rsp[4];
+                revision       = (rsp[7] * 0x0100) + rsp[6];
                 if(CommandInternalsTrace.TraceInfo) { Trace.TraceInformation(Name + ": Received V" + revisionNumber.ToString("N", numberFormat) + "." + 
                     buildNumber.ToString("N", numberFormat) + "." + release.ToString("N", numberFormat) + "." + 
                     revision.ToString("N", numberFormat)                   );

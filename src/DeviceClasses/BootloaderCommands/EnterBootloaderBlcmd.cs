@@ -24,8 +24,8 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
     private const byte startOfMessageMarker = (byte)'*';
     private const byte delimiter = (byte)':';
     private const byte endOfMessageMarker = (byte)'#';
-    private const byte carridgeReturn = (byte)0x0D;
-    private const byte lineFeed = (byte)0x0A;
+    private const byte carridgeReturn = 0x0D;
+    private const byte lineFeed = 0x0A;
 
     // BootString detection
     private const byte promptEnd = (byte)'>';

@@ -740,7 +740,7 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                     // The count includes the EOT entry, so the value reaches 100 only after EOT is
                     // acknowledged. For example, with 3 data blocks + EOT, it reads 75 after the
                     // third ACK.
-                    return (100 * (double)blockIndex / (double)myBlockArray.Length);
+                    return (100 * (double)blockIndex / myBlockArray.Length);
                 }
                 
                 return 0;

@@ -523,12 +523,10 @@ namespace QuadaBex
             get
             {
                 bool changed;
-                bool newData;
                 lock(devicelock)
                 {
-                    newData = unsafeComPortStringChange;
+                    changed = unsafeComPortStringChange;
                     unsafeComPortStringChange = false;
-                    changed = newData;
                 } //..unlock
                 return changed;
             }
@@ -542,12 +540,10 @@ namespace QuadaBex
             get
             {
                 bool changed;
-                bool newData;
                 lock (filelock)
                 {
-                    newData = unsafeFilenameChange;
+                    changed = unsafeFilenameChange;
                     unsafeFilenameChange = false;
-                    changed = newData;
                 } //..unlock
                 return changed;
             }

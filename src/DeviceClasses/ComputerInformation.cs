@@ -117,13 +117,11 @@ namespace QuadaBex.DeviceClasses {
             }
             hardwareIds = new Hashtable();
             for(cnt=0;cnt<names.Count;++cnt) {
-                // ToArray copies the list on every pass, making this loop quadratic in the number
-                // of ports.
-                if(hardwareIds.ContainsKey(names.ToArray()[cnt])) {
+                if(hardwareIds.ContainsKey(names[cnt])) {
                     exception = true; //serial number should be unique
                     break;
                 }
-                hardwareIds.Add(names.ToArray()[cnt], ports.ToArray()[cnt]);
+                hardwareIds.Add(names[cnt], ports[cnt]);
             }
             if(exception) {
                 hardwareIds = null;                

@@ -70,7 +70,7 @@ namespace QuadaBex
             this.lblFinishedTabHeader = new System.Windows.Forms.Label();
             this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
             this.statusStrip = new System.Windows.Forms.StatusStrip();
-            this.toolStripStatusTest = new System.Windows.Forms.ToolStripStatusLabel();
+            this.toolStripStatusMessage = new System.Windows.Forms.ToolStripStatusLabel();
             this.tabProcess.SuspendLayout();
             this.tabFile.SuspendLayout();
             this.fileTitlePanel.SuspendLayout();
@@ -525,17 +525,17 @@ namespace QuadaBex
             // statusStrip
             // 
             this.statusStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripStatusTest});
+            this.toolStripStatusMessage});
             this.statusStrip.Location = new System.Drawing.Point(0, 255);
             this.statusStrip.Name = "statusStrip";
             this.statusStrip.Size = new System.Drawing.Size(403, 22);
             this.statusStrip.TabIndex = 1;
             // 
-            // toolStripStatusTest
+            // toolStripStatusMessage
             // 
-            this.toolStripStatusTest.Name = "toolStripStatusTest";
-            this.toolStripStatusTest.Size = new System.Drawing.Size(388, 17);
-            this.toolStripStatusTest.Spring = true;
+            this.toolStripStatusMessage.Name = "toolStripStatusMessage";
+            this.toolStripStatusMessage.Size = new System.Drawing.Size(388, 17);
+            this.toolStripStatusMessage.Spring = true;
             // 
             // MainForm
             // 
@@ -621,6 +621,6 @@ namespace QuadaBex
         private System.Windows.Forms.PictureBox finishImage;
         private System.Windows.Forms.Label lblFinalSay;
         private System.Windows.Forms.Label lblProgrammingStatus;
-        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusTest;
+        private System.Windows.Forms.ToolStripStatusLabel toolStripStatusMessage;
     }
 }

@@ -341,8 +341,8 @@ namespace QuadaBex
         {
             // The status label is reset to text-only, so no stale error icon stays next to the
             // blank text.
-            toolStripStatusTest.Text = resourceManager.GetString("BlankString", CultureInfo.CurrentUICulture);
-            toolStripStatusTest.DisplayStyle = ToolStripItemDisplayStyle.Text;
+            toolStripStatusMessage.Text = resourceManager.GetString("BlankString", CultureInfo.CurrentUICulture);
+            toolStripStatusMessage.DisplayStyle = ToolStripItemDisplayStyle.Text;
         }
         /// <summary>
         /// Shows a message with an image in the status bar
@@ -351,11 +351,11 @@ namespace QuadaBex
         /// <param name="image">Image shown beside the text</param>
         private void SetMessage(string message, Image image)
         {
-            toolStripStatusTest.Text = message;
+            toolStripStatusMessage.Text = message;
             // ImageAndText is set each time because ClearMessage switches the label back to Text
             // only.
-            toolStripStatusTest.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
-            toolStripStatusTest.Image = image;
+            toolStripStatusMessage.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+            toolStripStatusMessage.Image = image;
         }
         #endregion
 

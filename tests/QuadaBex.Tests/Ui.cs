@@ -154,7 +154,7 @@ namespace QuadaBex.Tests
         /// </summary>
         public static string Status(MainForm wizard)
         {
-            return Get<ToolStripStatusLabel>(wizard, "toolStripStatusTest").Text;
+            return Get<ToolStripStatusLabel>(wizard, "toolStripStatusMessage").Text;
         }
 
         /// <summary>

@@ -544,8 +544,8 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
             ushort crc;
             byte[] block;
 
-            ArrayList payloadCrcs = new ArrayList();
-            payloadCrcs.Clear();
+            ArrayList blocks = new ArrayList();
+            blocks.Clear();
 
             // answer to initial NAK from bootloader sent at start of transmission
             block = new byte[1];
@@ -606,15 +606,15 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                     block[blockHeaderSize + blockCrcSize + blockPayloadSize - 1] = (byte)(crc % 256);
 
                     //store block
-                    payloadCrcs.Add(block);
+                    blocks.Add(block);
                 }
             }
 
             // add on the end character so that the receiver knows to stop trying to transfer once the message is finished
-            payloadCrcs.Add(messageEnds);
+            blocks.Add(messageEnds);
 
             // pass transmission block list to a local array...
-            myBlockArray = (object[])payloadCrcs.ToArray(typeof(byte[]));
+            myBlockArray = (object[])blocks.ToArray(typeof(byte[]));
 
             if(xmodemTrace.TraceInfo) Trace.TraceInformation("XmodemBlcmd: Transfer Block Count: " + (myBlockArray.Length-1).ToString("N", nfi));
         }
@@ -630,8 +630,8 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
             byte checksum;
             byte[] block;
 
-            ArrayList payloadCrcs = new ArrayList();
-            payloadCrcs.Clear();
+            ArrayList blocks = new ArrayList();
+            blocks.Clear();
 
             // answer to initial NAK from bootloader sent at start of transmission
             block = new byte[1];
@@ -693,15 +693,15 @@ namespace QuadaBex.DeviceClasses.BootloaderCommands
                     block[blockHeaderSize + blockChecksumSize + blockPayloadSize - 1] = checksum;
 
                     //store block
-                    payloadCrcs.Add(block);
+                    blocks.Add(block);
                 }
             }
 
             // add on the end character so that the receiver knows to stop trying to transfer once the message is finished
-            payloadCrcs.Add(messageEnds);
+            blocks.Add(messageEnds);
 
             // pass transmission block list to a local array...
-            myBlockArray = (object[])payloadCrcs.ToArray(typeof(byte[]));
+            myBlockArray = (object[])blocks.ToArray(typeof(byte[]));
 
             if (xmodemTrace.TraceInfo) Trace.TraceInformation("XmodemBlcmd: Transfer Block Count: " + (myBlockArray.Length - 1).ToString("N", nfi));
         }

@@ -33,7 +33,6 @@ namespace QuadaBex.DeviceClasses {
             string usbEnd            = @"&MI_00\";
             int    cnt;
             int    keyEnd;
-            string busId;
             string devId;
             string device;
             List<string> ports      = new List<string>();
@@ -151,12 +150,8 @@ namespace QuadaBex.DeviceClasses {
             ManagementObjectSearcher searchObject    = new ManagementObjectSearcher(searchScope, searchQuery);
             ManagementObjectCollection searchResult  = searchObject.Get();
             string resultString                      = ""; 
-            NumberFormatInfo numberFormat            = new CultureInfo("en-US", false).NumberFormat;
-            numberFormat.NumberGroupSeparator = "";
-            numberFormat.NumberDecimalDigits  = 0;
             foreach (ManagementObject resultItem in searchResult) {
-                // Total physical memory in bytes, as a plain integer string; the numberFormat
-                // above is not used.
+                // Total physical memory in bytes, as a plain integer string.
                 resultString = resultItem["TotalPhysicalMemory"].ToString();
             }
             searchResult.Dispose();
@@ -170,9 +165,6 @@ namespace QuadaBex.DeviceClasses {
             ManagementObjectSearcher searchObject    = new ManagementObjectSearcher(searchScope, searchQuery);
             ManagementObjectCollection searchResult  = searchObject.Get();
             string resultString                      = ""; 
-            NumberFormatInfo numberFormat            = new CultureInfo("en-US", false).NumberFormat;
-            numberFormat.NumberGroupSeparator = "";
-            numberFormat.NumberDecimalDigits  = 0;
             foreach (ManagementObject resultItem in searchResult) {
                 // Only the last reported computer system is kept; an empty string is returned if
                 // WMI reports none.

@@ -32,7 +32,6 @@ namespace QuadaBex.DeviceClasses.ApplicationCommands {
                 numberFormat.NumberGroupSeparator = "";
                 numberFormat.NumberDecimalDigits  = 0;
 
-                int index;
                 int revisionNumber;
                 int buildNumber;
                 int release;

@@ -99,9 +99,6 @@ namespace QuadaBex.DeviceClasses.Communications
       
       // Each public operation resets lastError first, so Error reports only the most recent call.
       this.lastError = false;
-      System.Globalization.NumberFormatInfo nfi = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-      nfi.NumberGroupSeparator = "";
-      nfi.NumberDecimalDigits = 0;
 
       if (commsTrace.TraceInfo) System.Diagnostics.Trace.TraceInformation("DeviceCommunications: Checking bytes in RX buffer");
       try
@@ -312,10 +309,6 @@ namespace QuadaBex.DeviceClasses.Communications
     {
       int bytes;
       this.lastError = false;
-
-      System.Globalization.NumberFormatInfo nfi = new System.Globalization.CultureInfo("en-US", false).NumberFormat;
-      nfi.NumberGroupSeparator = "";
-      nfi.NumberDecimalDigits = 0;
 
       if (commsTrace.TraceInfo) System.Diagnostics.Trace.TraceInformation("DeviceCommunications: Checking bytes in RX buffer");
       try
